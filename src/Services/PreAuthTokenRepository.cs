@@ -1,0 +1,134 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using Models;
+using DataLayer.Interfaces;
+
+namespace DataLayer.Services;
+
+/// <summary>
+/// Issues single-use, expiring sign-in tokens for a user and device. Every public method catches
+/// its own exceptions, logs them and returns null or 0, so callers never see an exception from
+/// here.
+/// </summary>
+public class PreAuthTokenRepository : IPreAuthTokenRepository
+{
+    private readonly OnlineEducationContext _context;
+    private readonly ILogger<PreAuthTokenRepository> _logger;
+
+    public PreAuthTokenRepository(OnlineEducationContext context, ILogger<PreAuthTokenRepository> logger)
+    {
+        _context = context;
+        _logger = logger;
+    }
+
+    /// <summary>
+    /// Returns null if the insert fails. ExpiresAt is the current UTC time plus lifetime, so a zero
+    /// or negative lifetime gives a token that is already expired.
+    /// </summary>
+    public async Task<PreAuthToken> CreateAsync(Guid userId, Guid clientInformationId, string targetPath, string label, TimeSpan lifetime)
+    {
+        try
+        {
+            var token = new PreAuthToken
+            {
+                Id = Guid.NewGuid(),
+                Token = GenerateToken(),
+                UserId = userId,
+                ClientInformationId = clientInformationId,
+                TargetPath = targetPath,
+                Label = label,
+                ExpiresAt = DateTime.UtcNow.Add(lifetime),
+                CreatedAt = DateTime.UtcNow
+            };
+
+            _context.PreAuthTokens.Add(token);
+            await _context.SaveChangesAsync();
+            return token;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Error creating pre-auth token for user {UserId}", userId);
+            return null;
+        }
+    }
+
+    public async Task<PreAuthToken> RedeemAsync(string token)
+    {
+        try
+        {
+            var entity = await _context.PreAuthTokens
+                .Include(t => t.User)
+                .FirstOrDefaultAsync(t => t.Token == token);
+
+            if (entity == null)
+            {
+                _logger.LogWarning("Pre-auth token not found");
+                return null;
+            }
+
+            // The three rejections log different warnings but all return null, so the caller
+            // cannot tell not found, used and expired apart.
+            if (entity.IsUsed)
+            {
+                _logger.LogWarning("Pre-auth token already used");
+                return null;
+            }
+
+            // Expiry is compared in UTC, matching how CreateAsync sets ExpiresAt. A token whose
+            // ExpiresAt equals the current instant still passes.
+            if (entity.ExpiresAt < DateTime.UtcNow)
+            {
+                _logger.LogWarning("Pre-auth token expired");
+                return null;
+            }
+
+            // Marking the token used, rather than deleting it, lets the IsUsed check refuse a
+            // second redemption. CleanupAsync removes the row later.
+            entity.IsUsed = true;
+            entity.UsedAt = DateTime.UtcNow;
+            await _context.SaveChangesAsync();
+            return entity;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Error redeeming pre-auth token");
+            return null;
+        }
+    }
+
+    public async Task<int> CleanupAsync(TimeSpan maxAge)
+    {
+        try
+        {
+            // Age is measured from CreatedAt, not ExpiresAt, so used, expired and still-valid
+            // tokens older than maxAge are all removed. For example, maxAge of 7 days removes
+            // everything created more than 7 days ago.
+            var cutoff = DateTime.UtcNow.Subtract(maxAge);
+            var stale = await _context.PreAuthTokens
+                .Where(t => t.CreatedAt < cutoff)
+                .ToListAsync();
+
+            // Returning early skips a SaveChangesAsync call that would have nothing to write.
+            if (stale.Count == 0) return 0;
+
+            _context.PreAuthTokens.RemoveRange(stale);
+            await _context.SaveChangesAsync();
+            _logger.LogInformation("Cleaned up {Count} stale pre-auth tokens", stale.Count);
+            return stale.Count;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Error cleaning up pre-auth tokens");
+            return 0;
+        }
+    }
+
+    private static string GenerateToken()
+    {
+        var bytes = System.Security.Cryptography.RandomNumberGenerator.GetBytes(32);
+        // 32 random bytes give a 43-character Base64 string once the "=" padding is trimmed. "+"
+        // and "/" become "-" and "_", so the token can sit in a URL path or query without
+        // escaping.
+        return Convert.ToBase64String(bytes).Replace("+", "-").Replace("/", "_").TrimEnd('=');
+    }
+}
