@@ -8,6 +8,10 @@ namespace DataLayer.Migrations
     public partial class AddAutoEnrollmentApprovalToCourse : Migration
     {
         /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder) =>
+            migrationBuilder.AddColumn<bool>(name: "AutoEnrollmentApproval", table: "Courses", nullable: false, defaultValue: false);
+
+        /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             // Tables are dropped in dependency order: tables holding foreign keys go first, so no

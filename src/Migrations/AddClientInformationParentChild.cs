@@ -10,8 +10,6 @@ namespace DataLayer.Migrations;
 /// <summary>
 ///     Migration to add Parent-Child hierarchy to ClientInformation
 /// </summary>
-[DbContext(typeof(OnlineEducationContext))]
-[Migration("20260407073357_AddClientInformationParentChild")]
 public partial class AddClientInformationParentChild : Migration
 {
     /// <inheritdoc />

@@ -1,4 +1,3 @@
-using DataLayer.Data;
 using DataLayer.Interfaces;
 using Models;
 using Microsoft.EntityFrameworkCore;

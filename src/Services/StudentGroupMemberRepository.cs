@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using DataLayer.Data;
 using DataLayer.Interfaces;
 using DataLayer.Utilities;
 using Models;

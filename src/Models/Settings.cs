@@ -1,0 +1,10 @@
+namespace Models;
+
+/// <summary>
+/// A platform configuration record.
+/// </summary>
+public class Settings : BaseEntity
+{
+    public string? PlatformName { get; set; }
+    public string? InstitutionName { get; set; }
+}
