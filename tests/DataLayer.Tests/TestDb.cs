@@ -88,4 +88,15 @@ public abstract class TestDb : IDisposable
         {
             ModuleId = module.Id, Title = Unique("test"), TotalMarks = 10
         }))!;
+
+    protected async Task<StudyMaterialContent> AddContentAsync(params int[] pageNumbers)
+    {
+        var module = await AddModuleAsync(await AddCourseAsync());
+        var material = await new StudyMaterialRepository(Context, Log<StudyMaterialRepository>())
+            .AddAsync(new StudyMaterial { ModuleId = module.Id, Title = Unique("material"), MaterialType = "Text" });
+        var content = new StudyMaterialContent { StudyMaterialId = material!.Id };
+        foreach (var number in pageNumbers)
+            content.Pages.Add(new StudyMaterialPage { PageNumber = number });
+        return await new StudyMaterialContentRepository(Context, Log<StudyMaterialContentRepository>()).AddAsync(content);
+    }
 }
