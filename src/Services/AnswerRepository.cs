@@ -180,10 +180,8 @@ public class AnswerRepository : IAnswerRepository, ICrudRepository<Answer>
     {
         try
         {
-            // The questionType argument takes no part in the filter; this returns the same rows as
-            // GetByQuestionIdAsync.
             return await _context.Answers
-                .Where(a => a.QuestionId == questionId && a.IsActive)
+                .Where(a => a.QuestionId == questionId && a.Question.QuestionType == questionType && a.IsActive)
                 .OrderBy(a => a.DisplayOrder)
                 .AsNoTrackingWithIdentityResolution() // BEST for One-to-Many/Collections
                 .ToListAsync();
