@@ -99,4 +99,23 @@ public abstract class TestDb : IDisposable
             content.Pages.Add(new StudyMaterialPage { PageNumber = number });
         return await new StudyMaterialContentRepository(Context, Log<StudyMaterialContentRepository>()).AddAsync(content);
     }
+
+    protected async Task<Question> AddQuestionAsync(Test test, string type = "MultipleChoice") =>
+        await new QuestionRepository(Context, Log<QuestionRepository>()).AddAsync(new Question
+        {
+            TestId = test.Id, QuestionText = Unique("question"), QuestionType = type, Marks = 2
+        });
+
+    protected async Task<TestAttempt> AddAttemptAsync(Test test, Enrollment enrollment, string status = "InProgress") =>
+        (await new TestAttemptRepository(Context, Log<TestAttemptRepository>()).AddAsync(new TestAttempt
+        {
+            TestId = test.Id, StudentId = enrollment.StudentId, EnrollmentId = enrollment.Id, Status = status,
+            AttemptDate = Second()
+        }))!;
+
+    protected async Task<StudentGroup> AddGroupAsync(User creator) =>
+        await new StudentGroupRepository(Context, Log<StudentGroupRepository>()).AddAsync(new StudentGroup
+        {
+            Name = Unique("group"), GroupType = "Study", CreatedBy = creator.Id
+        });
 }
