@@ -150,12 +150,10 @@ public sealed class WhatsAppNotificationEnqueuer
         var studentIds = await _context.Enrollments
             .Where(e => e.CourseId == module.CourseId && e.IsActive && e.Status == "Active")
             .Select(e => e.StudentId)
+            .Distinct()
             .ToListAsync();
 
         var notifications = new List<Models.WhatsAppNotification>();
-        // The user list is not deduplicated. If one student has two matching enrollments, both
-        // pass ExistsAsync before anything is saved, so that student gets two rows in the same
-        // batch.
         foreach (var userId in studentIds)
         {
             if (await _repository.ExistsAsync(userId, "NewModule", module.Id))
@@ -202,6 +200,7 @@ public sealed class WhatsAppNotificationEnqueuer
         var studentIds = await _context.Enrollments
             .Where(e => e.CourseId == module.CourseId && e.IsActive && e.Status == "Active")
             .Select(e => e.StudentId)
+            .Distinct()
             .ToListAsync();
 
         var notifications = new List<Models.WhatsAppNotification>();
@@ -252,6 +251,7 @@ public sealed class WhatsAppNotificationEnqueuer
         var studentIds = await _context.Enrollments
             .Where(e => e.CourseId == module.CourseId && e.IsActive && e.Status == "Active")
             .Select(e => e.StudentId)
+            .Distinct()
             .ToListAsync();
 
         var notifications = new List<Models.WhatsAppNotification>();
