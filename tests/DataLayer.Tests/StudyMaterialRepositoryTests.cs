@@ -1,3 +1,4 @@
+using DataLayer.Interfaces;
 using DataLayer.Services;
 using Models;
 
@@ -8,7 +9,7 @@ public class StudyMaterialRepositoryTests : TestDb
     [Fact]
     public async Task Finds_materials_by_their_fields_and_leaves_a_deleted_one_out_of_the_list()
     {
-        var materials = new StudyMaterialRepository(Context, Log<StudyMaterialRepository>());
+        IStudyMaterialRepository materials = new StudyMaterialRepository(Context, Log<StudyMaterialRepository>());
         var module = await AddModuleAsync(await AddCourseAsync());
         var video = (await materials.AddAsync(new StudyMaterial
         {

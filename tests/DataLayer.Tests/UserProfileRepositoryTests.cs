@@ -1,3 +1,4 @@
+using DataLayer.Interfaces;
 using DataLayer.Services;
 using Models;
 
@@ -8,7 +9,7 @@ public class UserProfileRepositoryTests : TestDb
     [Fact]
     public async Task Keys_a_profile_by_its_user_finds_it_by_each_field_and_deactivates_on_delete()
     {
-        var profiles = new UserProfileRepository(Context, Log<UserProfileRepository>());
+        IUserProfileRepository profiles = new UserProfileRepository(Context, Log<UserProfileRepository>());
         var user = await AddUserAsync();
         await profiles.AddAsync(new UserProfile
         {
