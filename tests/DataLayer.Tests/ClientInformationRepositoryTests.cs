@@ -9,18 +9,6 @@ public class ClientInformationRepositoryTests : TestDb
     private static ClientInformationRepository Clients(OnlineEducationContext context) =>
         new(context, Log<ClientInformationRepository>());
 
-    private async Task<ClientInformation> AddClientAsync(Guid? parentId = null, DateTime? endDate = null, bool active = true)
-    {
-        var client = new ClientInformation
-        {
-            Name = Unique("client"), ClientInformationCode = Unique("code"), Domain = Unique("domain"),
-            ParentId = parentId, SubscriptionEndDate = endDate, IsActive = active
-        };
-        await Clients(Context).AddAsync(client);
-        await Context.SaveChangesAsync();
-        return client;
-    }
-
     [Fact]
     public async Task Stages_adds_and_deletes_for_the_caller_to_save_and_saves_updates_at_once()
     {

@@ -7,14 +7,6 @@ public class NotificationRepositoryTests : TestDb
 {
     private NotificationRepository Notifications => new(Context, Log<NotificationRepository>());
 
-    private async Task<ClientInformation> AddClientAsync()
-    {
-        var client = new ClientInformation { Name = Unique("client"), ClientInformationCode = Unique("code") };
-        await new ClientInformationRepository(Context, Log<ClientInformationRepository>()).AddAsync(client);
-        await Context.SaveChangesAsync();
-        return client;
-    }
-
     private Task<Notification?> CreateAsync(ClientInformation client, User user, string title) =>
         Notifications.CreateNotificationAsync(client.Id, user.Id, null, "Info", title, "Hello", null, null, null, null, null);
 

@@ -118,4 +118,16 @@ public abstract class TestDb : IDisposable
         {
             Name = Unique("group"), GroupType = "Study", CreatedBy = creator.Id
         });
+
+    protected async Task<ClientInformation> AddClientAsync(Guid? parentId = null, DateTime? endDate = null, bool active = true)
+    {
+        var client = new ClientInformation
+        {
+            Name = Unique("client"), ClientInformationCode = Unique("code"), Domain = Unique("domain"),
+            ParentId = parentId, SubscriptionEndDate = endDate, IsActive = active
+        };
+        await new ClientInformationRepository(Context, Log<ClientInformationRepository>()).AddAsync(client);
+        await Context.SaveChangesAsync();
+        return client;
+    }
 }
