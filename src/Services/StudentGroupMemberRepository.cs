@@ -349,14 +349,12 @@ namespace DataLayer.Services
             {
                 _logger.LogInformation("Getting member count for student group ID: {StudentGroupId}", studentGroupId);
 
-                // Uses the same filter as GetActiveMembersAsync, so despite its name this counts
-                // active members only, not all members. The two filters must be changed together.
                 // The count runs in the database without loading any rows.
                 var count = await _context.StudentGroupMembers
-                    .Where(sgm => sgm.StudentGroupId == studentGroupId && sgm.Status == "Active" && sgm.IsActive)
+                    .Where(sgm => sgm.StudentGroupId == studentGroupId)
                     .CountAsync();
 
-                _logger.LogInformation("Found {Count} active members for student group ID: {StudentGroupId}", 
+                _logger.LogInformation("Found {Count} members for student group ID: {StudentGroupId}", 
                     count, studentGroupId);
 
                 return count;
@@ -364,8 +362,7 @@ namespace DataLayer.Services
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Error in GetMemberCountAsync for StudentGroupId: {StudentGroupId}", studentGroupId);
-                // A failed query returns 0, which looks the same as a group with no active
-                // members.
+                // A failed query returns 0, which looks the same as a group with no members.
                 return 0;
             }
         }

@@ -6,7 +6,7 @@ namespace DataLayer.Tests;
 public class StudentGroupMemberRepositoryTests : TestDb
 {
     [Fact]
-    public async Task Finds_members_and_counts_only_active_ones_and_removes_a_deleted_member()
+    public async Task Finds_members_and_counts_all_of_a_group_and_removes_a_deleted_member()
     {
         var members = new StudentGroupMemberRepository(Context, Log<StudentGroupMemberRepository>());
         var group = await AddGroupAsync(await AddUserAsync());
@@ -28,7 +28,7 @@ public class StudentGroupMemberRepositoryTests : TestDb
         Assert.Null(await members.GetByGroupAndStudentAsync(group.Id, Guid.NewGuid()));
         Assert.Equal(pending.Id, Assert.Single(await members.GetPendingMembersAsync(group.Id)).Id);
         Assert.Equal(active.Id, Assert.Single(await members.GetActiveMembersAsync(group.Id)).Id);
-        Assert.Equal(1, await members.GetMemberCountAsync(group.Id));
+        Assert.Equal(3, await members.GetMemberCountAsync(group.Id));
 
         Assert.True(await members.DeleteAsync(inactive.Id));
         Assert.Null(await members.GetByIdAsync(inactive.Id));
