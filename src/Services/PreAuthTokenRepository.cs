@@ -100,12 +100,14 @@ public class PreAuthTokenRepository : IPreAuthTokenRepository
     {
         try
         {
-            // Age is measured from CreatedAt, not ExpiresAt, so used, expired and still-valid
-            // tokens older than maxAge are all removed. For example, maxAge of 7 days removes
-            // everything created more than 7 days ago.
-            var cutoff = DateTime.UtcNow.Subtract(maxAge);
+            // Age is measured from CreatedAt, not ExpiresAt: of the tokens older than maxAge, the
+            // used and the expired ones are removed, and a still-valid unused token stays. For
+            // example, maxAge of 7 days removes the used or expired tokens created more than 7
+            // days ago.
+            var now = DateTime.UtcNow;
+            var cutoff = now.Subtract(maxAge);
             var stale = await _context.PreAuthTokens
-                .Where(t => t.CreatedAt < cutoff)
+                .Where(t => t.CreatedAt < cutoff && (t.IsUsed || t.ExpiresAt < now))
                 .ToListAsync();
 
             // Returning early skips a SaveChangesAsync call that would have nothing to write.

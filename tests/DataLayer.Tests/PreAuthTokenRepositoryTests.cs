@@ -32,18 +32,21 @@ public class PreAuthTokenRepositoryTests : TestDb
     }
 
     [Fact]
-    public async Task Cleans_up_the_tokens_older_than_the_age_given_and_counts_them()
+    public async Task Cleans_up_the_used_and_expired_tokens_older_than_the_age_given_and_keeps_valid_ones()
     {
         var user = await AddUserAsync();
-        var old = await Tokens.CreateAsync(user.Id, Guid.NewGuid(), "/", "old", TimeSpan.FromDays(30));
-        var older = await Tokens.CreateAsync(user.Id, Guid.NewGuid(), "/", "older", TimeSpan.FromDays(30));
+        var used = await Tokens.CreateAsync(user.Id, Guid.NewGuid(), "/", "used", TimeSpan.FromDays(30));
+        var expired = await Tokens.CreateAsync(user.Id, Guid.NewGuid(), "/", "expired", TimeSpan.FromDays(-1));
+        var valid = await Tokens.CreateAsync(user.Id, Guid.NewGuid(), "/", "valid", TimeSpan.FromDays(30));
         var fresh = await Tokens.CreateAsync(user.Id, Guid.NewGuid(), "/", "fresh", TimeSpan.FromDays(30));
-        old.CreatedAt = DateTime.UtcNow.AddDays(-8);
-        older.CreatedAt = DateTime.UtcNow.AddDays(-20);
+        Assert.NotNull(await Tokens.RedeemAsync(used.Token));
+        used.CreatedAt = valid.CreatedAt = DateTime.UtcNow.AddDays(-8);
+        expired.CreatedAt = DateTime.UtcNow.AddDays(-20);
         await Context.SaveChangesAsync();
 
         Assert.Equal(2, await Tokens.CleanupAsync(TimeSpan.FromDays(7)));
         Assert.Equal(0, await Tokens.CleanupAsync(TimeSpan.FromDays(7)));
+        Assert.NotNull(await new PreAuthTokenRepository(NewContext(), Log<PreAuthTokenRepository>()).RedeemAsync(valid.Token));
         Assert.NotNull(await new PreAuthTokenRepository(NewContext(), Log<PreAuthTokenRepository>()).RedeemAsync(fresh.Token));
     }
 }
