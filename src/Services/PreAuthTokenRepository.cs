@@ -83,10 +83,16 @@ public class PreAuthTokenRepository : IPreAuthTokenRepository
             }
 
             // Marking the token used, rather than deleting it, lets the IsUsed check refuse a
-            // second redemption. CleanupAsync removes the row later.
-            entity.IsUsed = true;
-            entity.UsedAt = DateTime.UtcNow;
-            await _context.SaveChangesAsync();
+            // second redemption. CleanupAsync removes the row later. The update only matches a row
+            // that is still unused, so of two redemptions at the same moment only one succeeds.
+            var usedAt = DateTime.UtcNow;
+            if (await _context.PreAuthTokens.Where(t => t.Id == entity.Id && !t.IsUsed).ExecuteUpdateAsync(s => s
+                    .SetProperty(t => t.IsUsed, true).SetProperty(t => t.UsedAt, usedAt)) == 0)
+            {
+                _logger.LogWarning("Pre-auth token already used");
+                return null;
+            }
+            await _context.Entry(entity).ReloadAsync();
             return entity;
         }
         catch (Exception ex)

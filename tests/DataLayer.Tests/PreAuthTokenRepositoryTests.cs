@@ -19,6 +19,8 @@ public class PreAuthTokenRepositoryTests : TestDb
         Assert.Equal(user.UserName, redeemed!.User.UserName);
         Assert.Equal("/courses", redeemed.TargetPath);
         Assert.Null(await new PreAuthTokenRepository(NewContext(), Log<PreAuthTokenRepository>()).RedeemAsync(created.Token));
+        // Context still holds the token as unused, as a second request that read it at the same moment does.
+        Assert.Null(await Tokens.RedeemAsync(created.Token));
     }
 
     [Fact]
