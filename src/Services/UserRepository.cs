@@ -295,9 +295,9 @@ public class UserRepository : IUserRepository
             var withPlus = phoneNumber.StartsWith('+') ? phoneNumber : $"+{phoneNumber}";
             // Takes the two characters after any leading plus as a country code and swaps them for
             // a trunk "0". For example, "+441234567890" becomes stripped "441234567890" (12
-            // characters, more than 9), so local is "01234567890". Input of 9 characters or fewer
-            // is left as stripped.
-            var local = stripped.Length > 9 ? "0" + stripped[2..] : stripped;
+            // characters, more than 9), so local is "01234567890". Input of 9 characters or fewer,
+            // or that already starts with the trunk "0", is left as stripped.
+            var local = stripped.Length > 9 && !stripped.StartsWith('0') ? "0" + stripped[2..] : stripped;
 
             // Only active users with a phone number are considered. If several stored formats
             // match, FirstOrDefaultAsync returns an arbitrary one because there is no ordering.

@@ -48,6 +48,10 @@ public class UserRepositoryTests : TestDb
         var withPlus = await AddUserAsync(international);
         Assert.Equal(withPlus.Id, (await Users.GetByPhoneNumberAsync(international[1..]))!.Id);
 
+        var digits = Random.Shared.Next(10_000_000, 99_999_999).ToString();
+        await AddUserAsync("0" + digits);
+        Assert.Null(await Users.GetByPhoneNumberAsync("07" + digits));
+
         await Users.DeleteAsync(withPlus.Id);
         Assert.Null(await Users.GetByPhoneNumberAsync(international));
     }
