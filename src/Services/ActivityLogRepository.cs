@@ -36,8 +36,6 @@ public class ActivityLogRepository : IActivityLogRepository
     {
         try
         {
-            // The entity is left attached to the context if saving fails, so a later
-            // SaveChangesAsync on the same context will try to insert it again.
             _context.ActivityLogs.Add(log);
             await _context.SaveChangesAsync();
 
@@ -48,6 +46,8 @@ public class ActivityLogRepository : IActivityLogRepository
             _logger.LogError(ex,
                 "Error saving activity log event {EventType}",
                 log.EventType);
+            // Detached, so a later SaveChangesAsync on the same context does not try it again.
+            _context.Entry(log).State = EntityState.Detached;
             // Failures are swallowed and reported as null, so callers must null-check and cannot
             // tell a failure from success by exception.
             return null;

@@ -94,6 +94,7 @@ namespace DataLayer.Services
             catch (Exception ex)
             {
                 LoggingHelper.LogErrorWithObject(_logger, ex, "Error in AddAsync", "Category", entity);
+                _context.Entry(entity).State = EntityState.Detached;
                 return null;
             }
         }

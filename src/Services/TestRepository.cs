@@ -91,10 +91,10 @@ namespace DataLayer.Services
             }
             catch (Exception ex)
             {
-                // The entity is logged with the error. On failure it may stay attached to the
-                // context with its pending state, and a later SaveChangesAsync on the same context
-                // would try to save it again.
+                // The entity is logged with the error and detached, so a later SaveChangesAsync on
+                // the same context does not try to save it again.
                 LoggingHelper.LogErrorWithObject(_logger, ex, "Error in AddAsync", "Test", entity);
+                _context.Entry(entity).State = EntityState.Detached;
                 return null;
             }
         }

@@ -73,6 +73,7 @@ public class UserProfileRepository : IUserProfileRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in AddAsync");
+            _context.Entry(entity).State = EntityState.Detached;
             return null!;
         }
     }

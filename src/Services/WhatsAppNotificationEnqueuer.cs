@@ -4,7 +4,8 @@ namespace DataLayer.Services;
 
 /// <summary>
 /// Turns domain events into queued notification rows. Every method checks the repository first so
-/// that a repeated call for the same user, type and related id adds nothing.
+/// that a repeated call for the same user, type and related id adds nothing. When the repository
+/// fails to queue the notices, it throws InvalidOperationException, so the caller can call again.
 /// </summary>
 public sealed class WhatsAppNotificationEnqueuer
 {
@@ -42,7 +43,7 @@ public sealed class WhatsAppNotificationEnqueuer
         if (await _repository.ExistsAsync(enrollment.StudentId, "EnrollmentApproved", enrollment.Id))
             return;
 
-        await _repository.AddAsync(new Models.WhatsAppNotification
+        var queued = await _repository.AddAsync(new Models.WhatsAppNotification
         {
             ClientInformationId = clientId,
             UserId = enrollment.StudentId,
@@ -54,6 +55,8 @@ public sealed class WhatsAppNotificationEnqueuer
             CourseId = enrollment.CourseId,
             CourseName = courseName
         });
+        if (queued == null)
+            throw new InvalidOperationException("The EnrollmentApproved notice could not be queued.");
     }
 
     /// <summary>
@@ -93,8 +96,8 @@ public sealed class WhatsAppNotificationEnqueuer
 
         // If every user was already notified or none matched, CreateBulkAsync is not called at
         // all.
-        if (notifications.Count > 0)
-            await _repository.CreateBulkAsync(notifications);
+        if (notifications.Count > 0 && await _repository.CreateBulkAsync(notifications) == 0)
+            throw new InvalidOperationException("The NewCourse notices could not be queued.");
     }
 
     /// <summary>
@@ -119,7 +122,7 @@ public sealed class WhatsAppNotificationEnqueuer
         if (await _repository.ExistsAsync(attempt.StudentId, "TestResultAvailable", attempt.Id))
             return;
 
-        await _repository.AddAsync(new Models.WhatsAppNotification
+        var queued = await _repository.AddAsync(new Models.WhatsAppNotification
         {
             ClientInformationId = test.Module.ClientInformationId,
             UserId = attempt.StudentId,
@@ -133,6 +136,8 @@ public sealed class WhatsAppNotificationEnqueuer
             CourseId = test.Module.CourseId,
             CourseName = courseName
         });
+        if (queued == null)
+            throw new InvalidOperationException("The TestResultAvailable notice could not be queued.");
     }
 
     /// <summary>
@@ -174,8 +179,8 @@ public sealed class WhatsAppNotificationEnqueuer
             });
         }
 
-        if (notifications.Count > 0)
-            await _repository.CreateBulkAsync(notifications);
+        if (notifications.Count > 0 && await _repository.CreateBulkAsync(notifications) == 0)
+            throw new InvalidOperationException("The NewModule notices could not be queued.");
     }
 
     /// <summary>
@@ -226,8 +231,8 @@ public sealed class WhatsAppNotificationEnqueuer
             });
         }
 
-        if (notifications.Count > 0)
-            await _repository.CreateBulkAsync(notifications);
+        if (notifications.Count > 0 && await _repository.CreateBulkAsync(notifications) == 0)
+            throw new InvalidOperationException("The NewStudyMaterial notices could not be queued.");
     }
 
     /// <summary>
@@ -276,7 +281,7 @@ public sealed class WhatsAppNotificationEnqueuer
             });
         }
 
-        if (notifications.Count > 0)
-            await _repository.CreateBulkAsync(notifications);
+        if (notifications.Count > 0 && await _repository.CreateBulkAsync(notifications) == 0)
+            throw new InvalidOperationException("The NewTest notices could not be queued.");
     }
 }

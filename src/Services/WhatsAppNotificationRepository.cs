@@ -77,6 +77,7 @@ public class WhatsAppNotificationRepository : IWhatsAppNotificationRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in AddAsync for WhatsAppNotification");
+            _context.Entry(entity).State = EntityState.Detached;
             return null;
         }
     }
@@ -208,15 +209,16 @@ public class WhatsAppNotificationRepository : IWhatsAppNotificationRepository
     }
 
     /// <summary>
-    /// All rows share one timestamp and one SaveChanges. If that fails, nothing is inserted and the
-    /// method returns 0.
+    /// All rows share one timestamp and one SaveChanges. If that fails, nothing is inserted, the
+    /// rows are detached from the context and the method returns 0.
     /// </summary>
     public async Task<int> CreateBulkAsync(IEnumerable<WhatsAppNotification> notifications)
     {
+        var list = new List<WhatsAppNotification>();
         try
         {
             var now = DateTime.UtcNow;
-            var list = notifications.ToList();
+            list = notifications.ToList();
 
             foreach (var n in list)
             {
@@ -233,6 +235,8 @@ public class WhatsAppNotificationRepository : IWhatsAppNotificationRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in CreateBulkAsync for WhatsAppNotifications");
+            foreach (var n in list)
+                _context.Entry(n).State = EntityState.Detached;
             return 0;
         }
     }

@@ -33,6 +33,16 @@ public class ActivityLogRepositoryTests : TestDb
     }
 
     [Fact]
+    public async Task Reports_a_failed_entry_as_null_and_still_saves_the_next_one()
+    {
+        var saved = await new ActivityLogRepository(NewContext(), Log<ActivityLogRepository>())
+            .AddAsync(new ActivityLog { EventType = "Retried", CreatedAt = Second() });
+
+        Assert.Null(await Logs.AddAsync(new ActivityLog { Id = saved!.Id, EventType = "Retried", CreatedAt = Second() }));
+        Assert.NotNull(await Logs.AddAsync(new ActivityLog { EventType = "Next", CreatedAt = Second() }));
+    }
+
+    [Fact]
     public async Task Reads_a_date_range_with_both_bounds_included_and_at_most_the_recent_count()
     {
         var from = new DateTime(2020, 3, 1, 8, 0, 0, DateTimeKind.Utc);

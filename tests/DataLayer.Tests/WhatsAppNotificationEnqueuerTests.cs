@@ -24,6 +24,8 @@ public class WhatsAppNotificationEnqueuerTests : TestDb
         var approved = Assert.Single(await QueuedAsync(enrollment.Id));
         Assert.Equal(enrollment.StudentId, approved.UserId);
         Assert.Contains(course.Title, approved.Message);
+        await Assert.ThrowsAsync<InvalidOperationException>(() => Enqueuer.EnqueueEnrollmentApprovedAsync(
+            new Enrollment { Id = Guid.NewGuid(), CourseId = course.Id, StudentId = Guid.NewGuid() }));
 
         var scored = await AddAttemptAsync(test, enrollment, "Completed");
         scored.Score = 8;

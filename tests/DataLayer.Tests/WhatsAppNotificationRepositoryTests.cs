@@ -61,6 +61,10 @@ public class WhatsAppNotificationRepositoryTests : TestDb
     public async Task Counts_a_bulk_insert_and_ignores_deactivated_rows_when_checking_existence()
     {
         var user = await AddUserAsync();
+        var stranger = new User { Id = Guid.NewGuid() };
+        Assert.Equal(0, await Queue.CreateBulkAsync([For(user), For(stranger)]));
+        Assert.Null(await Queue.AddAsync(For(stranger)));
+
         var first = For(user);
         var second = For(user);
         Assert.Equal(2, await Queue.CreateBulkAsync([first, second]));
