@@ -36,7 +36,7 @@ public class UserProfileRepository : IUserProfileRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in GetByIdAsync");
-            return null!;
+            return null;
         }
     }
 
@@ -93,7 +93,7 @@ public class UserProfileRepository : IUserProfileRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in UpdateAsync");
-            return null!;
+            return null;
         }
     }
 

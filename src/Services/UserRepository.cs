@@ -47,7 +47,7 @@ public class UserRepository : IUserRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in GetByIdAsync for UserId: {UserId}", id);
-            return null!;
+            return null;
         }
     }
 
@@ -115,7 +115,7 @@ public class UserRepository : IUserRepository
         catch (Exception ex)
         {
             _logger.LogErrorWithObject(ex, "Error in UpdateAsync", "User", entity);
-            return null!;
+            return null;
         }
     }
 
@@ -324,7 +324,7 @@ public class UserRepository : IUserRepository
         catch (Exception ex)
         {
             _logger.LogError(ex, "Error in GetByPhoneNumberAsync");
-            return null!;
+            return null;
         }
     }
 }
